@@ -157,7 +157,7 @@ public sealed class SmarterHoeUnlocks : BaseUnityPlugin
         // stonecutter sets it false.
         __result = true;
         if (player == null || player.NoCostCheat()
-            || IsFreebuild(globalCostMode.Invoke(null, null))) return false;
+            || IsFreebuild(activeCostMode.Invoke(null, new object[] { player, false }))) return false;
         if (Knows(player, stationName)) return false;
         // stationName is non-empty here, since Knows returns true for null or empty.
         var name = stationName.StartsWith("$") ? stationName : "$" + stationName;

@@ -86,6 +86,9 @@ public class SmarterHoeUnlocksTests
         Assert.True(Plugin.CheckCraftingStationInRange("$piece_stonecutter", null));
         Assert.True(Plugin.CheckCraftingStationInRange("$piece_stonecutter", new Player { m_noPlacementCost = true }));
         InFreebuild(() => Assert.True(Plugin.CheckCraftingStationInRange("$piece_stonecutter", new Player())));
+        var overridden = new Player();
+        Plugin._playerCostModes[overridden] = CostModeType.Freebuild;
+        Assert.True(Plugin.CheckCraftingStationInRange("$piece_stonecutter", overridden));
     }
 
     [Fact]

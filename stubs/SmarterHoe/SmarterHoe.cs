@@ -1,4 +1,5 @@
 // Stand-in for the SmarterHoe mod: the members the plugin finds by name, doing their own work.
+using System.Collections.Generic;
 using BepInEx;
 using BepInEx.Configuration;
 using UnityEngine;
@@ -16,8 +17,11 @@ namespace SmarterHoe
         public static bool RequireCraftingStation => _requireCraftingStation.Value;
         public static CostModeType CostMode => _costMode.Value;
 
-        // This stand-in keeps one mode for every player.
-        public static CostModeType GetActiveCostMode(Player player, bool forPlacement) => CostMode;
+        // Players whose own mode overrides the global one.
+        public static Dictionary<Player, CostModeType> _playerCostModes = new Dictionary<Player, CostModeType>();
+
+        public static CostModeType GetActiveCostMode(Player player, bool forPlacement)
+            => _playerCostModes.TryGetValue(player, out var mode) ? mode : CostMode;
 
         public static bool CheckCraftingStationInRange(string stationName, Player player)
             => player.m_stationsInRange.Contains(stationName);
