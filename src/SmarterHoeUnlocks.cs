@@ -33,13 +33,13 @@ public sealed class SmarterHoeUnlocks : BaseUnityPlugin
     private void Awake()
     {
         var controller     = AccessTools.TypeByName("SmarterHoe.Plugin");
-        var custom         = AccessTools.TypeByName("SmarterHoe.CustomPieces.CustomPieceManager");
+        var pieceManager   = AccessTools.TypeByName("SmarterHoe.CustomPieces.CustomPieceManager");
         var requireGetter  = controller == null ? null
             : AccessTools.PropertyGetter(controller, "RequireCraftingStation");
         var checkInRange   = controller == null ? null
             : AccessTools.Method(controller, "CheckCraftingStationInRange");
-        var terrainToolMethod = custom == null ? null
-            : AccessTools.Method(custom, "IsTerrainToolPiece");
+        var terrainToolMethod = pieceManager == null ? null
+            : AccessTools.Method(pieceManager, "IsTerrainToolPiece");
         activeCostMode     = controller == null ? null
             : AccessTools.Method(controller, "GetActiveCostMode");
         globalCostMode     = controller == null ? null
@@ -52,12 +52,12 @@ public sealed class SmarterHoeUnlocks : BaseUnityPlugin
 
         // Everything that reads the setting and then checks range. A future
         // SmarterHoe hoe added the same way gets the same treatment.
-        var always = controller == null || requireField == null || checkInRange == null ? new List<MethodInfo>()
+        var tools = controller == null || requireField == null || checkInRange == null ? new List<MethodInfo>()
             : AccessTools.GetDeclaredMethods(controller).Where(
                 m => m != checkInRange && ReadsSettingThenChecks(m, checkInRange)).ToList();
 
         // Every lookup is checked before the first Patch call, so a partial match patches nothing.
-        if (KnownStations == null || requireField == null || always.Count == 0 || requireGetter == null
+        if (KnownStations == null || requireField == null || tools.Count == 0 || requireGetter == null
             || checkInRange == null || terrainToolMethod == null || activeCostMode == null
             || globalCostMode == null || hasRequirements == null)
         {
@@ -77,11 +77,11 @@ public sealed class SmarterHoeUnlocks : BaseUnityPlugin
         // For recipe checks.
         harmony.Patch(hasRequirements,
             postfix: new HarmonyMethod(typeof(SmarterHoeUnlocks), nameof(PieceStationUnlocked)));
-        foreach (var method in always)
+        foreach (var method in tools)
             harmony.Patch(method, transpiler: new HarmonyMethod(typeof(SmarterHoeUnlocks), nameof(AlwaysCheck)));
 
         Logger.LogInfo($"SmarterHoe station checks now need the station unlocked, never nearby "
-                     + $"({always.Count} tools: {string.Join(", ", always.Select(m => m.Name))}).");
+                     + $"({tools.Count} tools: {string.Join(", ", tools.Select(m => m.Name))}).");
     }
 
     // True when the method reads SmarterHoe's setting and conditions the
